@@ -150,7 +150,7 @@ namespace Fenrario.Trinity.Common.Configuration
             {
                 // The drive root is taken from the system folder path; e.g. "C:\Windows\system32"
                 // gives "C:\Users\Public\Documents\Fenrario\config".
-                configFileInfo = new FileInfo(Path.Combine(Path.GetPathRoot(systemPath), Path.Combine(SERVER_PUBLIC_DOCUMENTS_FOLDER, Path.Combine(SERVER_CONFIGURATION_FOLDER, SERVER_CONFIGURATION_FILE_NAME))));
+                configFileInfo = new FileInfo(Path.Combine(Path.GetPathRoot(systemPath + Path.DirectorySeparatorChar), Path.Combine(SERVER_PUBLIC_DOCUMENTS_FOLDER, Path.Combine(SERVER_CONFIGURATION_FOLDER, SERVER_CONFIGURATION_FILE_NAME))));
             }
             catch (Exception exception)
             {
@@ -168,7 +168,7 @@ namespace Fenrario.Trinity.Common.Configuration
 
             try
             {
-                configFileInfo = new FileInfo(Path.Combine(Path.GetPathRoot(systemPath), Path.Combine(SERVER_PUBLIC_DOCUMENTS_FOLDER, Path.Combine(SERVER_CONFIGURATION_FOLDER, DEFAULT_SERVER_CONFIGURATION_FILE_NAME))));
+                configFileInfo = new FileInfo(Path.Combine(Path.GetPathRoot(systemPath + Path.DirectorySeparatorChar), Path.Combine(SERVER_PUBLIC_DOCUMENTS_FOLDER, Path.Combine(SERVER_CONFIGURATION_FOLDER, DEFAULT_SERVER_CONFIGURATION_FILE_NAME))));
             }
             catch (Exception exception)
             {

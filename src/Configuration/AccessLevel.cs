@@ -1,0 +1,11 @@
+using System.Runtime.Serialization;
+using System.Xml.Serialization;
+
+namespace Fenrario.Trinity.Common.Configuration
+{
+    [DataContract]
+    [XmlType(Namespace = "http://scada.fenrario.dk")] 
+    public class AccessLevel
+    {
+    }
+}
