@@ -62,7 +62,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 {
 
                     var lm = Registry.LocalMachine;
-                    RegistryKey registryCompanyInstall = lm.OpenSubKey(BACHMANN_HKLM_COMPANY_PATH);
+                    RegistryKey registryCompanyInstall = lm.OpenSubKey(BACHMANN_HKLM_COMPANY_PATH, true);
 
                     if (registryCompanyInstall == null)
                     {
