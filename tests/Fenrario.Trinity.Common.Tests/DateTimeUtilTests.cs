@@ -34,5 +34,21 @@ namespace Fenrario.Trinity.Common.Tests
         {
             Assert.Throws<ArgumentException>(() => DateTimeUtil.GetPeriod(definition, out _, out _));
         }
+
+        [Fact]
+        public void DurationsLeaveOutZeroUnits()
+        {
+            Assert.Equal("1d 1h 1m 1s", DateTimeUtil.ConvertSecondsToDurationString(90061));
+            Assert.Equal("0s", DateTimeUtil.ConvertSecondsToDurationString(0));
+        }
+
+        [Fact]
+        public void GetDateTimeCastGivesTheDefaultForDBNull()
+        {
+            var when = new DateTime(2026, 12, 14);
+
+            Assert.Equal(when, DateTimeUtil.GetDateTimeCast(DBNull.Value, when));
+            Assert.Equal(when.AddDays(1), DateTimeUtil.GetDateTimeCast(when.AddDays(1), when));
+        }
     }
 }

@@ -101,7 +101,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                     return false;
                 }
 
-                var endIndex = file1.StartIndex + blockSize;
+                var endIndex = Math.Max(file1.StartIndex, 0) + blockSize;
                 file1Stream.Position = Math.Max(file1.StartIndex, 0);
                 file2Stream.Position = Math.Max(file2.StartIndex, 0);
                 int byte1;
