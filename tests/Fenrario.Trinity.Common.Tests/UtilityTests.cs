@@ -51,7 +51,7 @@ namespace Fenrario.Trinity.Common.Tests
             cache["a"] = 2;
 
             Assert.Equal(2, cache["a"]);
-            Assert.Equal(1, cache.Count);
+            Assert.Single(cache);
             Assert.True(cache.Remove("a"));
             Assert.False(cache.TryGetValue("a", out _));
         }
