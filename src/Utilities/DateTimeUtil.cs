@@ -59,9 +59,9 @@ namespace Fenrario.Trinity.Common.Utilities
 					"periodDefinition");
 			}
 
-			// An empty side such as ";+1d" passes the check above but leaves one entry here, so
-			// reading index 1 throws IndexOutOfRangeException.
-			string[] periodSplitPeriodFormulas = periodDefinition.Split(PERIOD_DELIMITER.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+			// An empty side such as ";+1d" passes the check above and fails below as a formula
+			// with a FormatException.
+			string[] periodSplitPeriodFormulas = periodDefinition.Split(PERIOD_DELIMITER.ToCharArray(), StringSplitOptions.None);
 
 			string firstPeriodFormula = periodSplitPeriodFormulas[0];
 			string secondPeriodFormula = periodSplitPeriodFormulas[1];

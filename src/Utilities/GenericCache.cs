@@ -253,7 +253,13 @@ namespace Fenrario.Trinity.Common.Utilities
 
 		public ICollection<TKey> Keys
 		{
-			get { return dataCache.Keys; }
+			get
+			{
+				lock (syncLock)
+				{
+					return dataCache.Keys.ToList();
+				}
+			}
 		}
 
 		public ICollection<TValue> Values

@@ -17,13 +17,15 @@ namespace Fenrario.Trinity.Common.Utilities
 
 			try
 			{
-				Socket checkServerSocket = new Socket(AddressFamily.InterNetwork, SocketType.Stream, protocol);
-				checkServerSocket.Connect(ipToCheck, port);
-
-				if (checkServerSocket.Connected)
+				using (Socket checkServerSocket = new Socket(ipToCheck.AddressFamily, SocketType.Stream, protocol))
 				{
-					checkServerSocket.Close();
-					returnVal = true;
+					checkServerSocket.Connect(ipToCheck, port);
+
+					if (checkServerSocket.Connected)
+					{
+						checkServerSocket.Close();
+						returnVal = true;
+					}
 				}
 			}
 			catch (SocketException se)

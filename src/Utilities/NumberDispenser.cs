@@ -51,9 +51,9 @@ namespace Fenrario.Trinity.Common.Utilities
 					{
 						currentInteger = minInteger;
 					}
-				}
 
-				return currentInteger;
+					return currentInteger;
+				}
 			}
 		}
 	}

@@ -6,7 +6,9 @@ namespace Chilkat
     public class Zip
     {
         public string DecryptPassword { get; set; }
-        public bool PasswordProtect { get; set; }
+        public int Encryption { get; set; }
+        public int EncryptKeyLength { get; set; }
+        public string EncryptPassword { get; set; }
 
         public int NumEntries => -1;
 
@@ -23,10 +25,6 @@ namespace Chilkat
         public bool VerifyPassword() => false;
 
         public bool NewZip(string zipPath) => false;
-
-        public void SetPassword(string password)
-        {
-        }
 
         public bool AppendFiles(string filePattern, bool recurse) => false;
 

@@ -53,6 +53,18 @@ namespace Fenrario.Trinity.Common.Tests
             Assert.True(FileUtil.FileCompare(At(abc), At(WriteFile("abc2", "abc"))));
             Assert.False(FileUtil.FileCompare(At(abc), At(WriteFile("abd", "abd"))));
             Assert.False(FileUtil.FileCompare(At(abc), At(WriteFile("abcd", "abcd"))));
+            Assert.False(FileUtil.FileCompare(new FileUtil.FileToCompare { FileName = abc }, new FileUtil.FileToCompare { FileName = Path.Combine(folder, "abcd") }));
+        }
+
+        [Fact]
+        public void FileCompareReadsAFileThatAnotherReaderHoldsOpen()
+        {
+            var abc = WriteFile("abc", "abc");
+
+            using (new FileStream(abc, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                Assert.True(FileUtil.FileCompare(At(abc), At(WriteFile("abc2", "abc"))));
+            }
         }
 
         [Fact]
@@ -75,7 +87,10 @@ namespace Fenrario.Trinity.Common.Tests
 
             Assert.Throws<ArgumentException>(() => FileUtil.SplitTextFile(input, part1, part1, 2));
             Assert.Throws<ArgumentOutOfRangeException>(() => FileUtil.SplitTextFile(input, part1, part2, 7));
-            FileUtil.SplitTextFile(input, part1, part2, 2);
+            using (new FileStream(input, FileMode.Open, FileAccess.Read, FileShare.Read))
+            {
+                FileUtil.SplitTextFile(input, part1, part2, 2);
+            }
 
             Assert.Equal("ab", File.ReadAllText(part1));
             Assert.Equal("cdef", File.ReadAllText(part2));

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -57,6 +59,17 @@ namespace Fenrario.Trinity.Common.Tests
         }
 
         [Fact]
+        public void GenericCacheKeysStayReadableWhileTheCacheChanges()
+        {
+            var cache = new GenericCache<string, int> { { "a", 1 }, { "b", 2 } };
+
+            foreach (var key in cache.Keys)
+                cache.Remove(key);
+
+            Assert.Empty(cache);
+        }
+
+        [Fact]
         public void GenericCachePurgesExpiredItemsOnAdd()
         {
             var cache = new GenericCache<string, int> { SlidingExpiration = TimeSpan.FromMilliseconds(1) };
@@ -82,6 +95,16 @@ namespace Fenrario.Trinity.Common.Tests
         }
 
         [Fact]
+        public void TestSocketConnectionReachesAnIPv6Address()
+        {
+            var listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+            listener.Start();
+
+            Assert.True(NetworkUtil.TestSocketConnection("::1", ((IPEndPoint)listener.LocalEndpoint).Port));
+            listener.Stop();
+        }
+
+        [Fact]
         public void NumberDispenserWrapsFromMaxToMin()
         {
             var dispenser = new NumberDispenser();
@@ -89,6 +112,24 @@ namespace Fenrario.Trinity.Common.Tests
 
             Assert.Equal(new[] { 2, 3, 1 }, new[] { dispenser.NextInt, dispenser.NextInt, dispenser.NextInt });
             Assert.Throws<ArgumentOutOfRangeException>(() => dispenser.SetRange(3, 1));
+        }
+
+        [Fact]
+        public void NumberDispenserGivesEachConcurrentCallerItsOwnNumber()
+        {
+            var dispenser = new NumberDispenser();
+            var numbers = new int[2][];
+            var threads = new Thread[2];
+            for (var t = 0; t < threads.Length; t++)
+            {
+                var mine = numbers[t] = new int[200000];
+                threads[t] = new Thread(() => { for (var i = 0; i < mine.Length; i++) mine[i] = dispenser.NextInt; });
+                threads[t].Start();
+            }
+            foreach (var thread in threads)
+                thread.Join();
+
+            Assert.Equal(400000, new HashSet<int>(numbers[0].Concat(numbers[1])).Count);
         }
 
         [Fact]

@@ -31,9 +31,23 @@ namespace Fenrario.Trinity.Common.Utilities.IO
 
         public string LocalFolder { get; set; }
 
-        public int ConnectTimeout { get; set; }
-        public int IdleTimeoutMs { get; set; }
-        public int ReadTimeout { get; set; }
+        public int ConnectTimeout
+        {
+            get => ftp.ConnectTimeout;
+            set => ftp.ConnectTimeout = value;
+        }
+
+        public int IdleTimeoutMs
+        {
+            get => ftp.IdleTimeoutMs;
+            set => ftp.IdleTimeoutMs = value;
+        }
+
+        public int ReadTimeout
+        {
+            get => ftp.ReadTimeout;
+            set => ftp.ReadTimeout = value;
+        }
 
         public ChilkatFTPHandler()
         {
@@ -46,7 +60,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 ftp.Username = Username;
                 ftp.Password = Password;
                 ftp.ConnectTimeout = ConnectTimeout;
-                ftp.IdleTimeoutMs = IdleTimeoutMs * 1000;
+                ftp.IdleTimeoutMs = IdleTimeoutMs;
                 ftp.ReadTimeout = ReadTimeout;
                 ftp.Passive = false;
             }
@@ -74,9 +88,12 @@ namespace Fenrario.Trinity.Common.Utilities.IO
             try
             {
                 var nFiles = ftp.NumFilesAndDirs;
+                if (nFiles < 0)
+                    throw new ApplicationException(ftp.LastErrorText);
+
                 if (nFiles > 0)
                 {
-                    for (var i = 0; i <= nFiles; i++)
+                    for (var i = 0; i < nFiles; i++)
                     {
                         if (!ftp.GetIsDirectory(i) && !ftp.GetIsSymbolicLink(i))
                         {
@@ -92,6 +109,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
             catch (Exception e)
             {
                 Console.WriteLine(e.Message);
+                throw;
             }
             return list;
         }
@@ -106,7 +124,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
 
             if (nFiles > 0)
             {
-                for (var i = 0; i <= nFiles; i++)
+                for (var i = 0; i < nFiles; i++)
                 {
                     if (!ftp.GetIsDirectory(i) && !ftp.GetIsSymbolicLink(i))
                     {

@@ -102,8 +102,9 @@ namespace Fenrario.Trinity.Common.Utilities.IO
             {
                 if (!string.IsNullOrEmpty(password))
                 {
-                    zip.SetPassword(password);
-                    zip.PasswordProtect = true;
+                    zip.Encryption = 4;
+                    zip.EncryptKeyLength = 256;
+                    zip.EncryptPassword = password;
                 }
 
                 if (zip.AppendFiles(target, true))

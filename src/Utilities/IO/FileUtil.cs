@@ -68,7 +68,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 return true;
             }
 
-            using (FileStream file1Stream = new FileStream(file1.FileName, FileMode.Open), file2Stream = new FileStream(file2.FileName, FileMode.Open))
+            using (FileStream file1Stream = new FileStream(file1.FileName, FileMode.Open, FileAccess.Read), file2Stream = new FileStream(file2.FileName, FileMode.Open, FileAccess.Read))
             {
                 if (blockSize > -1)
                 {
@@ -84,7 +84,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 }
                 else
                 {
-                    blockSize = blockSize < 0 ? Math.Min(file1Stream.Length, file2Stream.Length) : blockSize;
+                    blockSize = blockSize < 0 ? Math.Max(file1Stream.Length, file2Stream.Length) : blockSize;
                 }
 
                 if (file1.StartIndex > -1 || file2.StartIndex > -1)
@@ -145,7 +145,7 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 throw new ArgumentException("A destination file of the name '" + destFile2 + "' already exists.");
             }
 
-            using (FileStream inputFileInfo = new FileStream(inputFile, FileMode.Open))
+            using (FileStream inputFileInfo = new FileStream(inputFile, FileMode.Open, FileAccess.Read))
             {
                 var inputLength = inputFileInfo.Length;
                 if (position < 0 || position > inputLength)
