@@ -9,7 +9,7 @@ namespace Fenrario.Trinity.Common.Configuration
 {
     public static class ConfigurationManager
     {
-        private const string CONFIG_KEY_DISABLED = "Config.Enabled"; //Overrides IsConfigurationSystemEnabled-field in Init() - allows for completely disabling the config system from the file config (i.e. live production servers etc.)
+        private const string CONFIG_KEY_ENABLED = "Config.Enabled"; //Overrides IsConfigurationSystemEnabled-field in Init() - allows for completely disabling the config system from the file config (i.e. live production servers etc.)
         private const string CONFIG_KEY_REFRESHINTERVALMS = "Config.RefreshIntervalMs"; //NOTE: ConfigurationManager.GetSetting() will initiate RefreshCache()-calls if specified interval is exceeded!
         private const string CONFIG_KEY_SYSTEMENVIRONMENTID = "Config.SystemEnvironmentId";
         private const double SETTINGS_REFRESH_INTERVAL_MS_DEFAULT = (double) 0;
@@ -81,7 +81,7 @@ namespace Fenrario.Trinity.Common.Configuration
             var configStringValue = string.Empty;
 
             //Note: The enabled flag is only loaded from the ConfigurationFile, to avoid chicken'n'egg problems with the configuration provider loading...
-            isConfigurationSystemEnabled = GetAppsettingFromConfigFile(CONFIG_KEY_DISABLED, out configStringValue) ? Convert.ToBoolean(configStringValue) : isConfigurationSystemEnabled;
+            isConfigurationSystemEnabled = GetAppsettingFromConfigFile(CONFIG_KEY_ENABLED, out configStringValue) ? Convert.ToBoolean(configStringValue) : isConfigurationSystemEnabled;
             // Any interval of 1000 ms or less, including the default 0, turns off automatic
             // refresh in RefreshCache.
             configRefreshIntervalMs = GetSetting(CONFIG_KEY_REFRESHINTERVALMS, out setting, false) ? Convert.ToDouble(setting.Value) : SETTINGS_REFRESH_INTERVAL_MS_DEFAULT;

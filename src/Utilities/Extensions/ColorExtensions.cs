@@ -7,9 +7,9 @@ namespace Fenrario.Trinity.Common.Utilities.Extensions
     {
         public static Color SetHue(this Color color, float hue)
         {
-            var hSB = new HSBColor(color);
-            hSB.InternalSetHue(color, hue);
-            return hSB.ToColor();
+            var hsbColor = new HSBColor(color);
+            hsbColor.InternalSetHue(color, hue);
+            return hsbColor.ToColor();
         }
 
 

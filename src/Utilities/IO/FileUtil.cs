@@ -145,9 +145,9 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 throw new ArgumentException("A destination file of the name '" + destFile2 + "' already exists.");
             }
 
-            using (FileStream inputFileInfo = new FileStream(inputFile, FileMode.Open, FileAccess.Read))
+            using (FileStream inputFileStream = new FileStream(inputFile, FileMode.Open, FileAccess.Read))
             {
-                var inputLength = inputFileInfo.Length;
+                var inputLength = inputFileStream.Length;
                 if (position < 0 || position > inputLength)
                 {
                     throw new ArgumentOutOfRangeException(string.Format("The specified position is outside the boundaries of the input file '{0}' (0-{1}).", inputFile, inputLength));
@@ -156,13 +156,13 @@ namespace Fenrario.Trinity.Common.Utilities.IO
                 var readFileLength = position;
                 byte[] bytes;
 
-                var bytesRead = WriteFileStreamToFile(destFile1, inputFileInfo, readFileLength, out bytes);
+                var bytesRead = WriteFileStreamToFile(destFile1, inputFileStream, readFileLength, out bytes);
 
                 readFileLength = (int)(inputLength - bytesRead);
 
-                bytesRead = WriteFileStreamToFile(destFile2, inputFileInfo, readFileLength, out bytes);
+                bytesRead = WriteFileStreamToFile(destFile2, inputFileStream, readFileLength, out bytes);
 
-                inputFileInfo.Close();
+                inputFileStream.Close();
             }
         }
 
@@ -172,11 +172,11 @@ namespace Fenrario.Trinity.Common.Utilities.IO
             bytes = new byte[bufferSize];
 
             int readFileLength;
-            using (var fileInfoStreamWriter = new FileStream(destFile, FileMode.CreateNew))
+            using (var destFileStream = new FileStream(destFile, FileMode.CreateNew))
             {
                 readFileLength = fileStreamReader.Read(bytes, 0, bufferSize);
-                fileInfoStreamWriter.Write(bytes, 0, readFileLength);
-                fileInfoStreamWriter.Close();
+                destFileStream.Write(bytes, 0, readFileLength);
+                destFileStream.Close();
             }
             return readFileLength;
         }

@@ -31,7 +31,7 @@ namespace Fenrario.Trinity.Common.Utilities.UI
 		/// False until Dispose, so Loaded events before then never release the cursor while
 		/// children may still be added.
 		/// </summary>
-		private bool allowedToDisposeWaitCursorOnChildUnload = false;
+		private bool allowedToDisposeWaitCursorOnChildLoaded = false;
 
 		public WaitCursorOnChildrenLoaded(FrameworkElement elementToSetCursorOn, Panel panelAddingChildren)
 		{
@@ -71,7 +71,7 @@ namespace Fenrario.Trinity.Common.Utilities.UI
 				// When all child controls are loaded we can dispose the wait cursor
 				// else the wait cursor will be till the user has used the grid as all it s subcontrol and not just the child controls
 				// have been loaded
-				if (this.allowedToDisposeWaitCursorOnChildUnload && this.childrenToWaitForLoaded.Count <= 0)
+				if (this.allowedToDisposeWaitCursorOnChildLoaded && this.childrenToWaitForLoaded.Count <= 0)
 				{
 					if (this.waitCursor != null)
 					{
@@ -88,7 +88,7 @@ namespace Fenrario.Trinity.Common.Utilities.UI
 			// Asserting that the developer want to wait on all children inside the panelAddingChildren panel
 			// And not just have the wait cursor shown for more than a few childs
 			// So traverse all children inside this parent panel
-			this.allowedToDisposeWaitCursorOnChildUnload = true;
+			this.allowedToDisposeWaitCursorOnChildLoaded = true;
 
 			// Only Control children are tracked; other elements never delay the release. A child
 			// that never loads keeps the cursor shown.
