@@ -12,7 +12,7 @@ namespace Fenrario.Trinity.Common.Configuration
         private const string CONFIG_KEY_ENABLED = "Config.Enabled"; //Overrides IsConfigurationSystemEnabled-field in Init() - allows for completely disabling the config system from the file config (i.e. live production servers etc.)
         private const string CONFIG_KEY_REFRESHINTERVALMS = "Config.RefreshIntervalMs"; //NOTE: ConfigurationManager.GetSetting() will initiate RefreshCache()-calls if specified interval is exceeded!
         private const string CONFIG_KEY_SYSTEMENVIRONMENTID = "Config.SystemEnvironmentId";
-        private const double SETTINGS_REFRESH_INTERVAL_MS_DEFAULT = (double) 0;
+        private const double SETTINGS_REFRESH_INTERVAL_MS_DEFAULT = 0;
         private static int? currentConfigurationId;
         private static double configRefreshIntervalMs = SETTINGS_REFRESH_INTERVAL_MS_DEFAULT;
         private static int? currentSystemEnvironmentId;
@@ -304,10 +304,9 @@ namespace Fenrario.Trinity.Common.Configuration
             var returnString = rawconfigvalue;
             var regExpMatcher = new Regex(@"\[\[(?<variable>[a-zA-Z0-9]*)\]\]");
 
-            foreach (var regExMatch in regExpMatcher.Matches(returnString))
+            foreach (Match regExMatch in regExpMatcher.Matches(returnString))
             {
-                var matchComponents        = regExMatch as System.Text.RegularExpressions.Match;
-                var groupRepresentingKey   = matchComponents.Groups["variable"].Value;
+                var groupRepresentingKey   = regExMatch.Groups["variable"].Value;
 
                 string groupRepresentingValue;
                 try
