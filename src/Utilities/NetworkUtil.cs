@@ -13,7 +13,7 @@ namespace Fenrario.Trinity.Common.Utilities
 		{
 			bool returnVal = false;
 
-			IPAddress ipToCheck = hostname.ToLower() == "localhost" ? new IPAddress(new byte[] { 127, 0, 0, 1 }) : Dns.GetHostAddresses(hostname)[0];
+			IPAddress ipToCheck = hostname.ToLower() == "localhost" ? IPAddress.Loopback : Dns.GetHostAddresses(hostname)[0];
 
 			try
 			{
@@ -30,8 +30,8 @@ namespace Fenrario.Trinity.Common.Utilities
 			}
 			catch (SocketException se)
 			{
-				// Only error code 10061 yields false; any other socket error propagates.
-				if (se.ErrorCode == 10061)
+				// Only a refused connection yields false; any other socket error propagates.
+				if (se.ErrorCode == (int)SocketError.ConnectionRefused)
 				{
 					returnVal = false;
 				}
